@@ -231,15 +231,15 @@
 						{
 							// The arrays are flattened to single strings for the one parameter row
 							// the stored procedure reads.
-							string properyString = Utils.stringArrayToString(properties);
-							string mimeTypesString = Utils.stringArrayToString(mimeTypes);
+							string properyString = Utils.Utils.stringArrayToString(properties);
+							string mimeTypesString = Utils.Utils.stringArrayToString(mimeTypes);
                             
 							// The properties string is not included in this trace text, although
 							// it is computed above.
 							traceOperations.TraceEvent(TraceEventType.Verbose, 1, "lookupConceptCodesByProperty called - codeSystem_id: " + codeSystem_id +
 								" matchText: " + matchText + " matchAlgorithm_code " + matchAlgorithm_code + " language_code: " + language_code + 
                                 " activeConceptOnly: " + activeConceptsOnly +
-								" properties:  mimeTypes: "  +  Utils.stringArrayToString(mimeTypes) + " timeout: " + timeout + " sizeLimit: " + sizeLimit);
+								" properties:  mimeTypes: "  +  Utils.Utils.stringArrayToString(mimeTypes) + " timeout: " + timeout + " sizeLimit: " + sizeLimit);
 							ConceptsByPropertyPar Parameters = new ConceptsByPropertyPar();
 							Parameters.PARAMETERS.AddPARAMETERSRow(codeSystem_id, matchText, matchAlgorithm_code, language_code, activeConceptsOnly, properyString, mimeTypesString, sizeLimit);
                             DTO.ConceptsByProperty result = null;
@@ -800,8 +800,8 @@
 						bool errorFlag=false;
 						try
 						{
-							string StringProps = Utils.stringArrayToString(properties);
-							string StringMimeTypes = Utils.stringArrayToString(mimeTypes);
+							string StringProps = Utils.Utils.stringArrayToString(properties);
+							string StringMimeTypes = Utils.Utils.stringArrayToString(mimeTypes);
 							traceOperations.TraceEvent(TraceEventType.Verbose, 0, "getConceptProperties called: codeSystem: " + concept_id.CodeSystem_id +
 								"\n\t conceptCode : " + concept_id.Concept_code + "\n\t matchText: " + matchText + "\n\t matchAlgorithm_code " + matchAlgorithm_code +
 								"\n\t language_code " + language_code + "\n\t properties:" + StringProps + "\n\t mimeTypes :" + StringMimeTypes);
@@ -927,7 +927,7 @@
 
                                 if ((qs != null) && (qs.Length > 0))
                                 {
-                                   relation.RelationQualifiers = new ListOfString( Utils.RowsToArray<string>(qs, "QUALIFIER"));
+                                   relation.RelationQualifiers = new ListOfString( Utils.Utils.RowsToArray<string>(qs, "QUALIFIER"));
                                 }
                                 list.Add(relation);
                             }
