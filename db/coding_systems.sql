@@ -78,6 +78,10 @@ BEGIN
 	RETURN 0;
 END //
 
+CREATE FUNCTION IS_CODE_SYSTEM(p_code_system_id VARCHAR(64)) RETURNS BOOLEAN READS SQL DATA
+	RETURN EXISTS (SELECT 1 FROM CODE_SYSTEM WHERE CODE_SYSTEM_ID = p_code_system_id)
+//
+
 CREATE FUNCTION IS_CONCEPT(p_code_system_id VARCHAR(64), p_concept_code VARCHAR(64)) RETURNS BOOLEAN READS SQL DATA
 	RETURN EXISTS (SELECT 1 FROM CONCEPT WHERE CODE_SYSTEM_ID = p_code_system_id AND CONCEPT_CODE = p_concept_code)
 //
@@ -96,7 +100,7 @@ CREATE FUNCTION TEXT_MATCHES(p_value TEXT, p_text TEXT, p_algorithm VARCHAR(64))
 -- match algorithm, 11 an empty or null match text; 0 for none.
 CREATE FUNCTION SEARCH_ERROR(p_code_system_id VARCHAR(64), p_text TEXT, p_algorithm VARCHAR(64), p_language VARCHAR(16)) RETURNS INT READS SQL DATA
 	RETURN CASE
-		WHEN NOT EXISTS (SELECT 1 FROM CODE_SYSTEM WHERE CODE_SYSTEM_ID = p_code_system_id) THEN 2
+		WHEN NOT IS_CODE_SYSTEM(p_code_system_id) THEN 2
 		WHEN p_language IS NOT NULL AND NOT IS_USED(p_code_system_id, 'LANGUAGE', p_language) THEN 3
 		WHEN TEXT_MATCHES('', '', p_algorithm) IS NULL THEN 8
 		WHEN COALESCE(p_text, '') = '' THEN 11
@@ -155,7 +159,7 @@ END //
 -- CONCEPT_CODE_VALID: ERROR_CODE 2 for an unknown code system, else IS_VALID.
 CREATE PROCEDURE ConceptCodeValid(p_concept_code VARCHAR(64), p_code_system_id VARCHAR(64), p_active_only BOOLEAN)
 BEGIN
-	SELECT IF(EXISTS (SELECT 1 FROM CODE_SYSTEM WHERE CODE_SYSTEM_ID = p_code_system_id), 0, 2) AS ERROR_CODE,
+	SELECT IF(IS_CODE_SYSTEM(p_code_system_id), 0, 2) AS ERROR_CODE,
 		EXISTS (SELECT 1 FROM CONCEPT WHERE CODE_SYSTEM_ID = p_code_system_id AND CONCEPT_CODE = p_concept_code
 			AND (NOT p_active_only OR CONCEPT_STATUS_CODE = 'active')) AS IS_VALID;
 END //
@@ -166,7 +170,7 @@ CREATE PROCEDURE Designation(p_concept_code VARCHAR(64), p_code_system_id VARCHA
 BEGIN
 	DECLARE v_id INT DEFAULT DESIGNATION_ID(p_code_system_id, p_concept_code, p_language);
 	SELECT CASE
-			WHEN NOT EXISTS (SELECT 1 FROM CODE_SYSTEM WHERE CODE_SYSTEM_ID = p_code_system_id) THEN 2
+			WHEN NOT IS_CODE_SYSTEM(p_code_system_id) THEN 2
 			WHEN p_language IS NOT NULL AND NOT IS_USED(p_code_system_id, 'LANGUAGE', p_language) THEN 3
 			WHEN NOT IS_CONCEPT(p_code_system_id, p_concept_code) THEN 4
 			WHEN v_id IS NULL THEN 5
@@ -184,7 +188,7 @@ CREATE PROCEDURE RelatedConcepts(p_code_system_id VARCHAR(64), p_source_code VAR
 BEGIN
 	DECLARE v_qualifier INT DEFAULT UNUSED_POSITION(p_code_system_id, 'RELATION_QUALIFIER', p_qualifiers);
 	DECLARE v_error INT DEFAULT CASE
-		WHEN NOT EXISTS (SELECT 1 FROM CODE_SYSTEM WHERE CODE_SYSTEM_ID = p_code_system_id) THEN 2
+		WHEN NOT IS_CODE_SYSTEM(p_code_system_id) THEN 2
 		WHEN NOT IS_USED(p_code_system_id, 'RELATION', p_relationship) THEN 7
 		WHEN NOT IS_CONCEPT(p_code_system_id, p_source_code) OR NOT IS_CONCEPT(p_code_system_id, p_target_code) THEN 4
 		WHEN v_qualifier > 0 THEN 6
@@ -252,7 +256,7 @@ END //
 CREATE PROCEDURE ConceptDescription(p_code_system_id VARCHAR(64), p_concept_code VARCHAR(64))
 BEGIN
 	DECLARE v_error INT DEFAULT CASE
-		WHEN NOT EXISTS (SELECT 1 FROM CODE_SYSTEM WHERE CODE_SYSTEM_ID = p_code_system_id) THEN 2
+		WHEN NOT IS_CODE_SYSTEM(p_code_system_id) THEN 2
 		WHEN NOT IS_CONCEPT(p_code_system_id, p_concept_code) THEN 4
 		ELSE 0
 	END;
@@ -286,7 +290,7 @@ BEGIN
 	DECLARE v_property INT DEFAULT UNUSED_POSITION(p_code_system_id, 'PROPERTY', p_properties);
 	DECLARE v_mime_type INT DEFAULT UNUSED_POSITION(p_code_system_id, 'MIME_TYPE', p_mime_types);
 	DECLARE v_error INT DEFAULT CASE
-		WHEN NOT EXISTS (SELECT 1 FROM CODE_SYSTEM WHERE CODE_SYSTEM_ID = p_code_system_id) THEN 2
+		WHEN NOT IS_CODE_SYSTEM(p_code_system_id) THEN 2
 		WHEN NOT IS_CONCEPT(p_code_system_id, p_concept_code) THEN 4
 		WHEN p_language IS NOT NULL AND NOT IS_USED(p_code_system_id, 'LANGUAGE', p_language) THEN 3
 		WHEN p_text IS NOT NULL AND TEXT_MATCHES('', '', p_algorithm) IS NULL THEN 8
@@ -324,7 +328,7 @@ BEGIN
 		WHERE SOURCE_CODE_SYSTEM_ID = p_code_system_id AND TARGET_CODE_SYSTEM_ID = p_code_system_id AND ASSOCIATION = p_relationship;
 	INSERT INTO EDGE SELECT DISTINCT NULL, '@', e.FROM_CODE FROM EDGE e WHERE NOT EXISTS (SELECT 1 FROM EDGE t WHERE t.TO_CODE = e.FROM_CODE);
 	SET v_error = CASE
-		WHEN NOT EXISTS (SELECT 1 FROM CODE_SYSTEM WHERE CODE_SYSTEM_ID = p_code_system_id) THEN 2
+		WHEN NOT IS_CODE_SYSTEM(p_code_system_id) THEN 2
 		WHEN p_language IS NOT NULL AND NOT IS_USED(p_code_system_id, 'LANGUAGE', p_language) THEN 3
 		WHEN NOT IS_USED(p_code_system_id, 'RELATION', p_relationship) THEN 7
 		WHEN IF(p_concept_code = '@', NOT EXISTS (SELECT 1 FROM EDGE WHERE FROM_CODE = '@'), NOT IS_CONCEPT(p_code_system_id, p_concept_code)) THEN 4
