@@ -18,7 +18,7 @@
                 /// PerSession with Multiple concurrency lets calls in one session run in parallel.
                 /// The static trace sources and the runtime are shared across all of them.
                 /// </summary>
-                [ServiceBehavior(ValidateMustUnderstand = false, InstanceContextMode = InstanceContextMode.PerSession, ConcurrencyMode = ConcurrencyMode.Multiple , IncludeExceptionDetailInFaults=true)]  
+                [ServiceBehavior(ValidateMustUnderstand = false, InstanceContextMode = InstanceContextMode.PerSession, ConcurrencyMode = ConcurrencyMode.Multiple , IncludeExceptionDetailInFaults=false)]  
                 public class VocabularyBrowsingImpl : BrowserOperations
                 {
                     #region members
@@ -126,11 +126,11 @@
                             { result = CodingSystemsDAL.GetData<DTO.ConceptsByDesignation, ConceptsByDesignationPar>(Parameters, timeout); }
                             catch (SqlException ex)
                             {
-                                // A SqlException with Class 1 and ErrorCode -1 is read as a
+                                // A SqlException with Class 11 and Number -2 is read as a
                                 // command timeout and reported as TimeoutError. Any other
                                 // SqlException is rethrown, and the outer catch turns it into
                                 // UnexpectedError.
-                                if (ex.Class == 1 && ex.ErrorCode == -1)
+                                if (ex.Class == 11 && ex.Number == -2)
                                     throw new FaultException<TimeoutError>(new TimeoutError());
                                 else
                                     throw ex;
@@ -247,7 +247,7 @@
 							{ result = CodingSystemsDAL.GetData<DTO.ConceptsByProperty, ConceptsByPropertyPar>(Parameters, timeout); }
                             catch (SqlException ex)
                             {
-                                if (ex.Class == 1 && ex.ErrorCode == -1)
+                                if (ex.Class == 11 && ex.Number == -2)
                                     throw new FaultException<TimeoutError>(new TimeoutError());
                                 else
                                     throw ex;    
@@ -552,7 +552,7 @@
 						bool errorFlag=false;
 						try
 						{
-							traceOperations.TraceEvent(TraceEventType.Verbose, 0, "lookupConceptCode expansion: codeSystem: " + concept_id.CodeSystem_id+ "\n\t conceptCode : " + concept_id.Concept_code);
+							traceOperations.TraceEvent(TraceEventType.Verbose, 0, "lookupConceptCode expansion: codeSystem: " + concept_id?.CodeSystem_id+ "\n\t conceptCode : " + concept_id?.Concept_code);
 
 							// A null or empty relationship is refused before any database call.
 							if ((relationship_code == null) || (relationship_code == ""))
@@ -563,12 +563,11 @@
 
 							}
 
-							// The fault is built from concept_id.CodeSystem_id, so it needs
-							// concept_id to be non-null to be raised as UnknownCodeSystem.
+							// A null concept_id or code system id is raised as UnknownCodeSystem.
 							if ((concept_id == null) || (concept_id.CodeSystem_id == null))
 							{
 								UnknownCodeSystem UCSResult = new UnknownCodeSystem();
-								UCSResult.CodeSystem_id = concept_id.CodeSystem_id;
+								UCSResult.CodeSystem_id = concept_id?.CodeSystem_id;
 								throw new FaultException<UnknownCodeSystem>(UCSResult);
 							}
 
@@ -599,7 +598,7 @@
 							{ result = CodingSystemsDAL.GetData<DTO.ConceptExpansion, ConceptExpansionPar>(Parameters, timeout); }
 							catch (SqlException ex)
 							{
-								if (ex.Class == 1 && ex.ErrorCode == -1)
+								if (ex.Class == 11 && ex.Number == -2)
 									throw new FaultException<TimeoutError>(new TimeoutError());
 								else
 									throw ex;

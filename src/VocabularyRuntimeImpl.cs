@@ -14,11 +14,11 @@ namespace MinoTia.EVS.CTSService
 {
     /// <summary>
     /// One instance serves a whole session and may run calls concurrently. The class keeps no
-    /// fields, so calls share no state. Exception details are sent to clients inside faults.
+    /// fields, so calls share no state. Exception details are not sent to clients inside faults.
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession,
             ConcurrencyMode = ConcurrencyMode.Multiple,
-            IncludeExceptionDetailInFaults = true)]
+            IncludeExceptionDetailInFaults = false)]
     public class VocabularyRuntimeImpl: RuntimeOperations
     {
 
@@ -224,10 +224,10 @@ namespace MinoTia.EVS.CTSService
             }
             catch (SqlException ex)
             {
-                // Class 11 with ErrorCode -2 is treated as the command timeout and reported as
+                // Class 11 with Number -2 is treated as the command timeout and reported as
                 // TimeoutError. Any other SqlException is rethrown unchanged and is not wrapped by
                 // the catch below.
-                if ((ex.Class == 11) && (ex.ErrorCode == -2))
+                if ((ex.Class == 11) && (ex.Number == -2))
                     throw new FaultException<TimeoutError>(new TimeoutError());
                 else
                     throw;
@@ -398,7 +398,7 @@ namespace MinoTia.EVS.CTSService
                     // The language actually returned comes from the row, so it may differ from the
                     // requested language_code.
                     r1.Language_code = r.DESIGNATION[0].LANGUAGE_CODE;
-                    r1.Text = r.DESIGNATION[0].IsLANGUAGE_CODENull() ? "" : r.DESIGNATION[0].TEXT;
+                    r1.Text = r.DESIGNATION[0].IsTEXTNull() ? "" : r.DESIGNATION[0].TEXT;
                     
                     return r1;
 

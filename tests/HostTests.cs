@@ -23,6 +23,9 @@ namespace MinoTia.EVS.CTSService.Tests
 				FaultException<UnknownCodeSystem> fault = Assert.Throws<FaultException<UnknownCodeSystem>>(
 					() => Client<RuntimeOperations>(hosts[1]).lookupCodeSystemInfo("CSX", null));
 				Assert.Equal("CSX", fault.Detail.CodeSystem_id);
+				// A timeout beyond Thread.Join's range fails in Worker with an untyped exception.
+				Assert.IsType<FaultException>(Assert.ThrowsAny<FaultException>(() => Client<BrowserOperations>(hosts[0])
+					.lookupConceptCodesByDesignation("CS1", "arm", "containsIgnoreCase", null, false, 3000000, 0)));
 			}
 			finally
 			{

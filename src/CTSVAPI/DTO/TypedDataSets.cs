@@ -246,7 +246,7 @@ namespace MinoTia.EVS.CTSVAPI.DTO
 			public int ERROR_CODE { get { return Get<int>(); } }
 			public string LANGUAGE_CODE { get { return Get<string>(); } }
 			public string TEXT { get { return Get<string>(); } }
-			public bool IsLANGUAGE_CODENull() { return IsNull("LANGUAGE_CODE"); }
+			public bool IsTEXTNull() { return IsNull("TEXT"); }
 		}
 	}
 
