@@ -72,8 +72,7 @@
 					   try
 					   {
 						   traceOperations.TraceEvent(TraceEventType.Verbose, 0, "Vocabulary Browser - getSupportedCodeSystems called");
-						   CodeSystemIdAndVersions[] result = this.VocabularyRuntime.getSupportedCodeSystems(timeout, sizeLimit);
-                           return result;
+						   return this.VocabularyRuntime.getSupportedCodeSystems(timeout, sizeLimit);
 					   }
 					   catch (FaultException ex)
 					   {
@@ -763,8 +762,7 @@
 						// Timeout and sizeLimit are both 0 here. The helper is called directly,
 						// not through Worker.DoWork, so a token expansion gets no worker timeout
 						// and no TimeoutError wrapping from this method.
-						RelatedCode[] results = lookupCodeExpansionHelper(cid, c.relationship, c.source_to_target, c.direct_relations_only, c.designationLangugeCode, 0, 0, c.start_level, c.multiAttributesKey);
-						return results;
+						return lookupCodeExpansionHelper(cid, c.relationship, c.source_to_target, c.direct_relations_only, c.designationLangugeCode, 0, 0, c.start_level, c.multiAttributesKey);
 					}
                     #endregion
 

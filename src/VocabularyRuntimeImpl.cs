@@ -35,15 +35,12 @@ namespace MinoTia.EVS.CTSService
             try
             {
                 //--------------------------------------
-                CodeSystemFiltr r = null;
                 CodeSystemFiltrPar p = new CodeSystemFiltrPar();
                 // The argument order here follows the parameter row (sizeLimit, then two unused
                 // filters), which differs from the order this method receives them.
                 p.PARAMETERS.AddPARAMETERSRow(sizeLimit, null, null);
-                r = CodingSystemsDAL.GetData(p,timeout);
-
                 //--------------------------------------
-                return r;
+                return CodingSystemsDAL.GetData(p,timeout);
 
             }
             finally
@@ -171,11 +168,9 @@ namespace MinoTia.EVS.CTSService
                 // The helper is invoked by name through Worker, so renaming or changing the
                 // signature of getSupportedCodeSystemsHelper breaks this call without a compile
                 // error. A TimeoutException raised by Worker is mapped to TimeoutError below.
-                CodeSystemIdAndVersions[] r = (CodeSystemIdAndVersions[])Worker.DoWork(this, typeof(VocabularyRuntimeImpl),
+                return (CodeSystemIdAndVersions[])Worker.DoWork(this, typeof(VocabularyRuntimeImpl),
                   "getSupportedCodeSystemsHelper",
                   new object[] { timeout, sizeLimit });
-               
-                return r;
 
             }
             catch (TimeoutException)
@@ -254,7 +249,6 @@ namespace MinoTia.EVS.CTSService
             {
                 //------------------------
                 ConceptCodeValidPar p = new ConceptCodeValidPar();
-                UnexpectedError er = new UnexpectedError();
 
                 // A missing concept or code system id is reported as UnknownCodeSystem without an
                 // id, before any database call. Concept_code may still be null here and is passed
@@ -500,8 +494,7 @@ namespace MinoTia.EVS.CTSService
                         //---------------------
                         UnknownRelationshipCode ex7 = new UnknownRelationshipCode();
                         ex7.Relationship_code = relationship_code;
-                        FaultException<UnknownRelationshipCode> eex7 = new FaultException<UnknownRelationshipCode>(ex7,"aad");
-                        throw eex7;
+                        throw new FaultException<UnknownRelationshipCode>(ex7,"aad");
                         
  
                     case 4:
