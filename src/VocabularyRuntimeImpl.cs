@@ -556,7 +556,7 @@ namespace MinoTia.EVS.CTSService
             if (IWTrace.IsEntryEnabled) IWTrace.Entry(MethodInfo.GetCurrentMethod(), startTime);
             try
             {
-                return "v 0.01";
+                return VAPI_CONSTS.CURRENT_VERSION;
             }
             finally
             {
